@@ -25,6 +25,26 @@ namespace LoadUnload
         {
         }
 
+        public void OnConnection(object application, ext_ConnectMode connectMode, object addInInst, ref Array custom)
+        {
+            applicationObject = (DTE2)application;
+            addInInstance = (AddIn)addInInst;
+            addInsCollection = applicationObject.AddIns;
+
+            addInsList = new SortedList<string, bool>();
+            foreach (AddIn addIn in addInsCollection)
+            {
+                addInsList[addIn.ProgID] = addIn.Connected;
+            }
+            output = applicationObject.ToolWindows.OutputWindow.OutputWindowPanes.Add("LoadUnload");
+
+            if (connectMode == ext_ConnectMode.ext_cm_UISetup)
+            {
+                object[] contextGUIDs = new object[0];
+                ((Commands2)applicationObject.Commands).AddNamedCommand2(addInInstance, "LoadUnload", "LoadUnload", "LoadUnload", true, 59, ref contextGUIDs);
+            }
+        }
+
         public void OnDisconnection(ext_DisconnectMode disconnectMode, ref Array custom)
         {
         }
