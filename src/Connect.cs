@@ -32,7 +32,7 @@ namespace LoadUnload
             addInsCollection = applicationObject.AddIns;
 
             addInsList = new SortedList<string, bool>();
-            foreach (AddIn addIn in addInsCollection)
+            foreach(AddIn addIn in addInsCollection)
             {
                 addInsList[addIn.ProgID] = addIn.Connected;
             }
